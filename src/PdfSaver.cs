@@ -10,7 +10,6 @@ using System.IO;
 using System.Linq;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
-using PdfSharp.Pdf.Outlines;
 
 namespace XmlToHtmlReader
 {
