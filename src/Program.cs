@@ -46,8 +46,6 @@ namespace XmlToHtmlReader
             // Option names match regardless of case, so --PDF works like --pdf.
             p.IsCaseSensitive = false;
 
-            InitializeLog(debug);
-
             p.Setup<string>('i', "input")
                 .Callback(i => xmlname = i)
                 .WithDescription("File XML di input")
@@ -97,6 +95,7 @@ namespace XmlToHtmlReader
                 .Callback(text => Console.WriteLine(text));
 
             ICommandLineParserResult result = p.Parse(args);
+            InitializeLog(debug);
             // When help was requested, the help callback has already printed the text and nothing
             // else runs.
             if (!result.HelpCalled)
@@ -114,7 +113,7 @@ namespace XmlToHtmlReader
                     // or when the style sheet file is missing.
                     Console.ForegroundColor = ConsoleColor.Red;
                     Console.Error.WriteLine("I seguenti file non sono presenti sul disco:");
-                    if (!File.Exists(xmlname))
+                    if (!Directory.Exists(xmlname) && !File.Exists(xmlname))
                     {
                         Console.Error.WriteLine("File XML : " + Path.GetFullPath(xmlname));
                     }
