@@ -120,7 +120,7 @@ namespace XmlToHtmlReader.Tests
         public void DebugLogHoldsOnlyTheLastRun()
         {
             OpenWindow("-i", Data("fattura1.xml"));
-            var html = OpenWindow("-i", Data("fattura2.xml"), "-t", Data("style.xsl"), "--title", "Fattura");
+            var html = OpenWindow("-i", Data("fattura2.xml"), "-t", Data("style.xsl"));
             Assert.Contains("<h1>Fattura numero 2</h1>", html);
             Assert.Equal("XSLT TransformationOpening window", File.ReadAllText(Path.Combine(Dir, "debug.log")));
         }
