@@ -52,7 +52,7 @@ namespace Fclp
         public ICommandLineParserResult Parse(string[] args)
         {
             var result = new ParserResult();
-            if (args.Any(a => Names(a, HelpOption.Names)))
+            if (args.Any(a => Matches(a, HelpOption.Names)))
             {
                 result.HelpCalled = true;
                 HelpOption.ShowHelp(_options);
@@ -91,13 +91,13 @@ namespace Fclp
 
         CommandLineOption Find(string arg)
         {
-            return _options.FirstOrDefault(o => Names(arg, o.Names));
+            return _options.FirstOrDefault(o => Matches(arg, o.Names));
         }
 
         /// <summary>
         /// True when arg is one of names after one or two leading dashes.
         /// </summary>
-        bool Names(string arg, IEnumerable<string> names)
+        bool Matches(string arg, IEnumerable<string> names)
         {
             if (arg.Length < 2 || arg[0] != '-') return false;
             var name = arg.Substring(arg[1] == '-' ? 2 : 1);
