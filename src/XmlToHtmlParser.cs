@@ -169,8 +169,10 @@ namespace XmlToHtmlReader
                 {
                     var xml = GetXMLFromFile(xmlfile);
 
-                    indexes.Add(Path.GetFileNameWithoutExtension(xmlfile));
+                    // The HTML comes first, so a file whose transform throws leaves no name
+                    // behind to shift the later titles.
                     htmls.Add(TransformHtml(xslt, xml, null));
+                    indexes.Add(Path.GetFileNameWithoutExtension(xmlfile));
 
                 }
                 catch (Exception e)

@@ -142,6 +142,7 @@ namespace XmlToHtmlReader.Tests
         {
             var folder = Folder("fattura2.xml", "fattura1.xml", "fattura3.xml.p7m");
             File.WriteAllText(Path.Combine(folder, "fattura0.xml"), "<Fattura>");
+            File.WriteAllText(Path.Combine(folder, "fattura15.xml"), "<Nota>testo</Nota>");
             var pdf = Path.Combine(folder, "out.pdf");
 
             var run = Run("-i", folder, "-t", Data("style.xsl"), "--pdf", pdf);
