@@ -201,7 +201,7 @@ namespace XmlToHtmlReader
         {
             if (debug)
             {
-                File.AppendAllText(Path.Combine(AssemblyDirectory, "debug.log"), message);
+                File.AppendAllText(Path.Combine(AssemblyDirectory, "debug.log"), message + Environment.NewLine);
             }
         }
 

@@ -122,7 +122,7 @@ namespace XmlToHtmlReader.Tests
             OpenWindow("-i", Data("fattura1.xml"));
             var html = OpenWindow("-i", Data("fattura2.xml"), "-t", Data("style.xsl"));
             Assert.Contains("<h1>Fattura numero 2</h1>", html);
-            Assert.Equal("XSLT TransformationOpening window", File.ReadAllText(Path.Combine(Dir, "debug.log")));
+            Assert.Equal("XSLT Transformation" + Environment.NewLine + "Opening window" + Environment.NewLine, File.ReadAllText(Path.Combine(Dir, "debug.log")));
         }
 
         /// <summary>
