@@ -75,24 +75,33 @@ namespace XmlToHtmlReader
 
         void ExecuteCmdLine(string html, Action<PdfDocument> action)
         {
-            var inputFile = System.IO.Path.GetTempFileName();
-            inputFile = inputFile + ".htm";
-            var outputFile = System.IO.Path.GetTempFileName();
-            outputFile = outputFile + ".pdf";
+            // The empty files that GetTempFileName creates keep the names taken until the end.
+            var inputTemp = System.IO.Path.GetTempFileName();
+            var inputFile = inputTemp + ".htm";
+            var outputTemp = System.IO.Path.GetTempFileName();
+            var outputFile = outputTemp + ".pdf";
 
-            File.AppendAllText(inputFile, html);
-            var arguments = $@"""{inputFile}"" ""{outputFile}""";
-            CommandExecuter.Execute(WkHtmlPdf, arguments);
-
-            // Import mode is what lets PdfSharp copy these pages into another document.
-            using (var p = PdfReader.Open(outputFile, PdfDocumentOpenMode.Import))
+            try
             {
-                action(p);
-            }
+                File.AppendAllText(inputFile, html);
+                var arguments = $@"""{inputFile}"" ""{outputFile}""";
+                CommandExecuter.Execute(WkHtmlPdf, arguments);
 
-            // The temporary files are removed only after the imported document has been closed.
-            File.Delete(outputFile);
-            File.Delete(inputFile);
+                // Import mode is what lets PdfSharp copy these pages into another document.
+                using (var p = PdfReader.Open(outputFile, PdfDocumentOpenMode.Import))
+                {
+                    action(p);
+                }
+            }
+            finally
+            {
+                // The temporary files are removed only after the imported document has been
+                // closed, and also when the conversion fails.
+                File.Delete(outputFile);
+                File.Delete(inputFile);
+                File.Delete(outputTemp);
+                File.Delete(inputTemp);
+            }
         }
         #endregion
         #region IDisposable Members
