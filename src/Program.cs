@@ -169,11 +169,11 @@ namespace XmlToHtmlReader
                             {
                                 // PDF mode keeps each file as a separate HTML page, sorted by
                                 // path, so each file gets its own bookmark named after it.
-                                var result2 = XmlToHtmlParser.ParseMultipleXml(xmlname, xsltname);
+                                var transformation = XmlToHtmlParser.ParseMultipleXml(xmlname, xsltname);
                                 Console.WriteLine("PDF Rendering");
                                 // The callback redraws the console bar before each file is
                                 // converted.
-                                pdfsaver.SavePdf(result2.Htmls, pdfprint, result2.Indexes, (i, count) => drawTextProgressBar(i, count));
+                                pdfsaver.SavePdf(transformation.Htmls, pdfprint, transformation.Indexes, (i, count) => drawTextProgressBar(i, count));
                             }
                         }
                     }

@@ -218,14 +218,14 @@ namespace XmlToHtmlReader
         /// Output whose body has content is returned unchanged; otherwise a fallback list is built
         /// from the input and the page is serialized again.
         /// </summary>
-        static string TransformHtml(this XslCompiledTransform obj, IXPathNavigable input, XsltArgumentList arguments)
+        static string TransformHtml(this XslCompiledTransform xslt, IXPathNavigable input, XsltArgumentList arguments)
         {
             var render = "";
             using (var strWriter = new StringWriter())
             {
                 using (var writer = new XmlNonSelfClosingWriter(strWriter))
                 {
-                    obj.Transform(input, arguments, writer);
+                    xslt.Transform(input, arguments, writer);
                 }
                 render = strWriter.ToString();
             }
