@@ -101,7 +101,7 @@ namespace XmlToHtmlReader
                     }
                     else
                     {
-                        var elements = currentDoc.XPathSelectElements("/*[local-name() = 'html']/*[local-name() = 'body']/*").Select(el => el);
+                        var elements = currentDoc.XPathSelectElements("/*[local-name() = 'html']/*[local-name() = 'body']/*");
 
                         // Each later document is preceded by a break-after and a break-before
                         // paragraph, so printing starts it on a new page. Three files give the
